@@ -65,9 +65,9 @@ namespace TelemetryMobileService
             //End catch (MobileServiceInvalidOperationException e)
 
             ListItems.ItemsSource = telemetryItems;
-            // Save starts disabled in the page markup and is enabled only here, so nothing can be
-            // inserted before the list exists; it is enabled even when loading failed.
-            this.ButtonSave.IsEnabled = true;
+            // Save starts disabled in the page markup and is enabled only here, once a load has
+            // succeeded, so nothing can be inserted before the list exists.
+            this.ButtonSave.IsEnabled = telemetryItems != null;
         }
 
         /// <summary>
