@@ -40,8 +40,15 @@ namespace TelemetryMobileService
         /// </param>
         private async System.Threading.Tasks.Task InsertTelemetryItem(Telemetry telemetryItem)
         {
-            await telemetryTable.InsertAsync(telemetryItem);
-            telemetryItems.Add(telemetryItem);
+            try
+            {
+                await telemetryTable.InsertAsync(telemetryItem);
+                telemetryItems.Add(telemetryItem);
+            }
+            catch (Exception e)
+            {
+                await new MessageDialog(e.Message, "Error saving item").ShowAsync();
+            }
         }
 
         /// <summary>
@@ -58,11 +65,11 @@ namespace TelemetryMobileService
                     .Where(telemetryItem => telemetryItem.Complete == false)
                     .ToCollectionAsync();
             } 
-            catch (MobileServiceInvalidOperationException e)
+            catch (Exception e)
             {
                 await new MessageDialog(e.Message, "Error loading items").ShowAsync();
             }
-            //End catch (MobileServiceInvalidOperationException e)
+            //End catch (Exception e)
 
             ListItems.ItemsSource = telemetryItems;
             // Save starts disabled in the page markup and is enabled only here, once a load has
@@ -78,11 +85,18 @@ namespace TelemetryMobileService
         /// </param>
         private async System.Threading.Tasks.Task UpdateCheckedTelemetryItem(Telemetry item)
         {
-            // The server is updated before the item leaves the list; if the call throws, the item
-            // stays shown.
-            await telemetryTable.UpdateAsync(item);
-            telemetryItems.Remove(item);
-            ListItems.Focus(Windows.UI.Xaml.FocusState.Programmatic);
+            // The server is updated before the item leaves the list; if the call fails, the error
+            // is shown and the item stays shown.
+            try
+            {
+                await telemetryTable.UpdateAsync(item);
+                telemetryItems.Remove(item);
+                ListItems.Focus(Windows.UI.Xaml.FocusState.Programmatic);
+            }
+            catch (Exception e)
+            {
+                await new MessageDialog(e.Message, "Error updating item").ShowAsync();
+            }
         }
 
         /// <summary>
@@ -121,9 +135,14 @@ namespace TelemetryMobileService
         /// <param name="e"></param>
         private async void ButtonSave_Click(object sender, RoutedEventArgs e)
         {
-            // int.Parse throws on empty or non-numeric text or on values outside the int range, so
+            // Empty or non-numeric text, or a value outside the int range, is no whole number, so
             // nothing is inserted then.
-            var telemetryItem = new Telemetry { Sensor = Normalise(SensorInput.Text), Value = int.Parse(ValueInput.Text) };
+            int value;
+            if (!int.TryParse(ValueInput.Text, out value))
+            {
+                return;
+            }
+            var telemetryItem = new Telemetry { Sensor = Normalise(SensorInput.Text), Value = value };
             await InsertTelemetryItem(telemetryItem);
         }
 
