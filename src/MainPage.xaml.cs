@@ -112,17 +112,17 @@ namespace TelemetryMobileService
             ButtonRefresh.IsEnabled = true;
         }
 
-        private string Normalise (string strn)
+        private string Normalise (string name)
         {
             string strRet = "";
             // Empty input returns an empty name; a null string would pass this check and fail on
             // Substring.
-            if (strn != "")
+            if (name != "")
             {
                 // Example: "tEMP" gives "emp" here and "Temp" below. A single character gives an
                 // empty rest, so "x" becomes "X".
-                strRet = strn.Substring(1).ToLower();
-                strRet = strn.ToUpper()[0] + strRet;
+                strRet = name.Substring(1).ToLower();
+                strRet = name.ToUpper()[0] + strRet;
             }
 
             return strRet;
