@@ -78,10 +78,10 @@ namespace TelemetryMobileService
         }
 
         /// <summary>
-        /// Updates an existing todo item in the mobile backend.
+        /// Updates an existing Telemetry item in the mobile backend.
         /// </summary>
         /// <param name="item">
-        /// A todoitem item containing the ID of the element that must be updated.
+        /// A Telemetry item containing the ID of the element that must be updated.
         /// </param>
         private async System.Threading.Tasks.Task UpdateCheckedTelemetryItem(Telemetry item)
         {
