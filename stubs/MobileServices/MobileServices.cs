@@ -102,7 +102,7 @@ namespace Microsoft.WindowsAzure.MobileServices
             string body = await response.Content.ReadAsStringAsync();
             if (!response.IsSuccessStatusCode)
             {
-                throw new MobileServiceInvalidOperationException((string)JObject.Parse(body)["message"]);
+                throw new InvalidOperationException((string)JObject.Parse(body)["message"]);
             }
 
             return body;
@@ -135,16 +135,6 @@ namespace Microsoft.WindowsAzure.MobileServices
     public class MobileServiceCollection<TTable, TCollection> : ObservableCollection<TCollection>
     {
         public MobileServiceCollection(IEnumerable<TCollection> items) : base(items)
-        {
-        }
-    }
-
-    /// <summary>
-    /// Thrown with the service's message when the service answers with an error.
-    /// </summary>
-    public class MobileServiceInvalidOperationException : InvalidOperationException
-    {
-        public MobileServiceInvalidOperationException(string message) : base(message)
         {
         }
     }
